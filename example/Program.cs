@@ -16,7 +16,8 @@ namespace LanbeLio.Excel.Example
             Xl.Worksheet sheet1 = new Xl.Worksheet { Name = "Sheet1" };
             Xl.Worksheet sheet2 = new Xl.Worksheet { Name = "Sheet2" };
             Xl.Range a1 = new Xl.Range { Address = "$A$1" };
-            excel.ActiveWorkbook = new Xl.Workbook { Name = "Book1" };
+            Xl.Workbook book = new Xl.Workbook { Name = "Book1" };
+            excel.ActiveWorkbook = book;
             excel.ActiveSheet = sheet1;
             excel.Selection = a1;
             excel.International[Xl.XlApplicationInternational.xlDecimalSeparator] = ",";
@@ -36,6 +37,12 @@ namespace LanbeLio.Excel.Example
                 Console.WriteLine("SheetBeforeRightClick " + At(sh, target) + ", cancelled");
                 cancel = true;
             };
+            events.WindowActivateEvent += (wb, wn) => Console.WriteLine("WindowActivate " + wb.GetUnsafeComObject().Name + ": " + wn.GetUnsafeComObject().Caption);
+            events.WorkbookBeforeSaveEvent += (Workbook wb, bool saveAsUI, ref bool cancel) =>
+            {
+                Console.WriteLine("WorkbookBeforeSave " + wb.GetUnsafeComObject().Name + ", cancelled");
+                cancel = true;
+            };
             events.SelectionChangedEvent += () => Console.Write("SelectionChanged; ");
             events.SheetSelectionTypeChange += type => Console.Write("SheetSelectionTypeChange " + type);
 
@@ -45,6 +52,10 @@ namespace LanbeLio.Excel.Example
             object[] rightClick = { sheet1, a1, false };
             excel.RaiseEvent(1560, rightClick);
             Console.WriteLine("Excel gets Cancel = " + rightClick[2]);
+            excel.RaiseEvent(1556, book, new Xl.Window { Caption = "Book1:2" });
+            object[] save = { book, false, false };
+            excel.RaiseEvent(1571, save);
+            Console.WriteLine("Excel gets Cancel = " + save[2]);
 
             Console.WriteLine("-- The user selects");
             Select(excel, "a range: ", a1);

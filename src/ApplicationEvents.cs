@@ -166,6 +166,12 @@ namespace LanbeLio.Excel
         [DispId(1556)]
         public void WindowActivate(Xl.Workbook Wb, Xl.Window Wn)
         {
+            using (Workbook workbook = Workbook.CreateWrapper(Wb))
+            using (Window window = Window.CreateWrapper(Wn))
+            {
+                if (WindowActivateEvent != null)
+                    WindowActivateEvent(workbook, window);
+            }
         }
 
         #endregion
@@ -186,6 +192,12 @@ namespace LanbeLio.Excel
         [DispId(1557)]
         public void WindowDeactivate(Xl.Workbook Wb, Xl.Window Wn)
         {
+            using (Workbook workbook = Workbook.CreateWrapper(Wb))
+            using (Window window = Window.CreateWrapper(Wn))
+            {
+                if (WindowDeactivateEvent != null)
+                    WindowDeactivateEvent(workbook, window);
+            }
         }
         #endregion
 
@@ -266,6 +278,11 @@ namespace LanbeLio.Excel
         [DispId(1570)]
         public void WorkbookBeforeClose(Xl.Workbook Wb, ref bool cancel)
         {
+            using (Workbook workbook = Workbook.CreateWrapper(Wb))
+            {
+                if (WorkbookBeforeCloseEvent != null)
+                    WorkbookBeforeCloseEvent(workbook, ref cancel);
+            }
         }
         #endregion
 
@@ -421,6 +438,11 @@ namespace LanbeLio.Excel
         [DispId(1567)]
         public void WorkbookOpen(Xl.Workbook workbook)
         {
+            using (Workbook wbWrap = Workbook.CreateWrapper(workbook))
+            {
+                if (WorkbookOpenEvent != null)
+                    WorkbookOpenEvent(wbWrap);
+            }
         }
         #endregion
 
@@ -439,6 +461,11 @@ namespace LanbeLio.Excel
         [DispId(1568)]
         public void WorkbookActivate(Xl.Workbook Wb)
         {            
+            using (Workbook workbook = Workbook.CreateWrapper(Wb))
+            {
+                if (WorkbookActivateEvent != null)
+                    WorkbookActivateEvent(workbook);
+            }
         }
         #endregion
 
@@ -457,6 +484,11 @@ namespace LanbeLio.Excel
         [DispId(1569)]
         public void WorkbookDeactivate(Xl.Workbook Wb)
         {
+            using (Workbook workbook = Workbook.CreateWrapper(Wb))
+            {
+                if (WorkbookDeactivateEvent != null)
+                    WorkbookDeactivateEvent(workbook);
+            }
         }
         #endregion
 
@@ -475,6 +507,11 @@ namespace LanbeLio.Excel
         [DispId(1571)]
         public void WorkbookBeforeSave(Xl.Workbook Wb, bool SaveAsUI, ref bool Cancel)
         {
+            using (Workbook workbook = Workbook.CreateWrapper(Wb))
+            {
+                if (WorkbookBeforeSaveEvent != null)
+                    WorkbookBeforeSaveEvent(workbook, SaveAsUI, ref Cancel);
+            }
         }
         #endregion
 
@@ -507,6 +544,12 @@ namespace LanbeLio.Excel
         [DispId(1573)]
         public void WorkbookNewSheet(Xl.Workbook Wb, Xl.Worksheet Sh)
         {
+            using (Workbook workbook = Workbook.CreateWrapper(Wb))
+            using (Worksheet workSheet = Worksheet.CreateWrapper(Sh))
+            {
+                if (WorkbookNewSheetEvent != null)
+                    WorkbookNewSheetEvent(workbook, workSheet);
+            }
         }
         #endregion
 
@@ -553,6 +596,12 @@ namespace LanbeLio.Excel
         [DispId(1554)]
         public void WindowResize(Xl.Workbook Wb, Xl.Window Wn)
         {
+            using (Workbook workbook = Workbook.CreateWrapper(Wb))
+            using (Window window = Window.CreateWrapper(Wn))
+            {
+                if (WindowResizeEvent != null)
+                    WindowResizeEvent(workbook, window);
+            }
         }
         #endregion
 

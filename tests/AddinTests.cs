@@ -114,6 +114,26 @@ namespace LanbeLio.Excel.Tests
         }
 
         [Fact]
+        public void WorkbookEventsReachSubscribersWithTheWorkbookAndTheirCancelGoesBackToExcel()
+        {
+            Xl.Workbook book = new Xl.Workbook();
+            List<object> arrived = new List<object>();
+            Events.WorkbookOpenEvent += wb => arrived.Add(wb.GetUnsafeComObject());
+            Events.WorkbookBeforeCloseEvent += (Workbook wb, ref bool cancel) =>
+            {
+                arrived.Add(wb.GetUnsafeComObject());
+                cancel = true;
+            };
+            object[] close = { book, false };
+
+            _excel.RaiseEvent(1567, book);
+            _excel.RaiseEvent(1570, close);
+
+            Assert.Equal(new object[] { book, book }, arrived);
+            Assert.True((bool)close[1]);
+        }
+
+        [Fact]
         public void RaiseSheetBeforeRightClickGivesTheActiveSheetAndSelectedRangeOnly()
         {
             List<string> arrived = new List<string>();
