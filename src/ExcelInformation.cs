@@ -94,7 +94,7 @@ namespace LanbeLio.Excel
         {
             get
             {
-                Int32 exp = 0;
+                Int32 exp = HasExcel2007 ? 4 : 0;
                 return 65536 << exp;
             }
         }
@@ -103,7 +103,7 @@ namespace LanbeLio.Excel
         {
             get
             {
-                Int32 exp = 0;
+                Int32 exp = HasExcel2007 ? 6 : 0;
                 return 256 << exp;
             }
         }

@@ -44,8 +44,8 @@ namespace LanbeLio.Excel.Tests
         public void SheetSizePathsAndVersionsAreTheRunningExcels()
         {
             // The running executable is the test host (version 15 or later) and stands for Excel.
-            Assert.Equal(65536, Info.RowCountInWorksheet);
-            Assert.Equal(256, Info.ColumnCountInWorksheet);
+            Assert.Equal(1048576, Info.RowCountInWorksheet);
+            Assert.Equal(16384, Info.ColumnCountInWorksheet);
             Assert.True(File.Exists(Info.ExcelExeFullPath));
             Assert.True(Info.HasExcel2003SP1 && Info.HasExcel2003SP2 && Info.HasExcel2007 && Info.HasExcel2007SP2);
         }

@@ -138,6 +138,13 @@ namespace FENDALIO.ExcelWrappers
             where TWrapper : ComWrapper<TComObject, TWrapper>, new()
         {
             TComObject comObject = GetUnsafeComObject() as TComObject;
+            if (comObject != null && Marshal.IsComObject(comObject))
+            {
+                // The new wrapper is disposed apart from this one, so it takes its own reference.
+                IntPtr unknown = Marshal.GetIUnknownForObject(comObject);
+                comObject = (TComObject)Marshal.GetObjectForIUnknown(unknown);
+                Marshal.Release(unknown);
+            }
             wrapper = comObject == null ? null : ComWrapper<TComObject, TWrapper>.CreateWrapper(comObject);
             return wrapper != null;
         }
