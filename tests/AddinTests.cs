@@ -138,7 +138,7 @@ namespace LanbeLio.Excel.Tests
         {
             List<string> arrived = new List<string>();
             Events.SheetBeforeRightClickEvent += (Worksheet sh, Range target, ref bool cancel) =>
-                arrived.Add(((Xl.Worksheet)sh.GetUnsafeComObject()).Name + "!" + target.GetUnsafeComObject().Address);
+                arrived.Add(sh.GetUnsafeComObject().Name + "!" + target.GetUnsafeComObject().Address);
 
             Events.RaiseSheetBeforeRightClickEvent();
             _excel.Selection = new Xl.ChartObject();
