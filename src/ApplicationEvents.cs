@@ -30,7 +30,7 @@ namespace LanbeLio.Excel
         public delegate void SheetCalculateDelegate(Worksheet Sh);
         public delegate void NewWorkbookDelegate(Microsoft.Office.Interop.Excel.Workbook Wb, ref bool doComRelease);
         public delegate void SelectionChangedDelegate();
-        public delegate void WindowResizeDelegate(Workbook wbWrap, Window wsWrap);
+        public delegate void WindowResizeDelegate(Workbook wbWrap, Window wnWrap);
 
         public delegate void SheetChangeDelegate(Worksheet Sh, Range Target);
         public delegate void WindowActivateDelegate(Workbook Wb, Window Wn);
